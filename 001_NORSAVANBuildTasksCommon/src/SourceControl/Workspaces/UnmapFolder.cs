@@ -1,0 +1,9 @@
+namespace NORSAVAN.BuildTasks.Common.SourceControl.Workspaces
+{
+	/// <summary>
+	/// Declares no members.
+	/// </summary>
+	internal class UnmapFolder
+	{
+	}
+}

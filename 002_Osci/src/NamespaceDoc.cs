@@ -1,0 +1,9 @@
+namespace Osci
+{
+	/// <summary>
+	/// NamespaceDoc
+	/// </summary>
+	class NamespaceDoc
+	{
+	}
+}

@@ -1,0 +1,12 @@
+namespace Osci.Messaging.Serialization
+{
+    using System.Runtime.CompilerServices;
+
+    /// <summary>
+    /// Placeholder type that carries namespace documentation only.
+    /// </summary>
+    [CompilerGenerated]
+    internal class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Osci.Messaging.WsTrust
+{
+    using System.Runtime.CompilerServices;
+
+    [CompilerGenerated]
+    internal class NamespaceDoc
+    {
+    }
+}
