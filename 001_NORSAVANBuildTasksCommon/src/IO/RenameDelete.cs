@@ -67,7 +67,7 @@ namespace NORSAVAN.BuildTasks.Common.IO
                     // Clearing the attributes first lets read-only or hidden files be moved and
                     // deleted.
                     file.Attributes = FileAttributes.Normal;
-                    file.MoveTo(newFileName);
+                    File.Move(file.FullName, newFileName);
                     renamedFile = new FileInfo(newFileName);
                     return true;
                 }

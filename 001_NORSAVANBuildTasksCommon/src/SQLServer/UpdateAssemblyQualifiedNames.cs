@@ -48,7 +48,7 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
             string line;
             string currentfilename = string.Empty;
             string tempfilename = this.SqlFileName;
-            string[] tempsplit = tempfilename.Split('\\');
+            string[] tempsplit = tempfilename.Split(Path.DirectorySeparatorChar);
             // Example: C:\s\a.sql gives the working file C:\s\n_a.sql; newname becomes a.sql again
             // once the prefix is removed.
             tempsplit[tempsplit.Length - 1] = "n_" + tempsplit[tempsplit.Length - 1];
@@ -56,12 +56,12 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
             {
                 if (x > 0)
                 {
-                    currentfilename = currentfilename + "\\";
+                    currentfilename = currentfilename + Path.DirectorySeparatorChar;
                 }
 
                 if (x < tempsplit.Length - 1)
                 {
-                    path = path + tempsplit[x] + "\\";
+                    path = path + tempsplit[x] + Path.DirectorySeparatorChar;
                 }
                 else
                 {
@@ -94,7 +94,7 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
                         var array = assemblyAQ.Split(',');
                         var publicKeyToken = array[4];
                         var pkt = publicKeyToken.Split('=');
-                        var assemblyPath = this.AssemblyDirectory + "\\" + array[1].Replace(" ", string.Empty) + _dll;
+                        var assemblyPath = this.AssemblyDirectory + Path.DirectorySeparatorChar + array[1].Replace(" ", string.Empty) + _dll;
                         try
                         {
                             var name = AssemblyName.GetAssemblyName(assemblyPath);
@@ -136,7 +136,7 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
             var f2 = new System.IO.FileInfo(currentfilename);
             if (f2.Exists)
             {
-                System.IO.File.Move(currentfilename, f2.Directory + "\\" + this.newname);
+                System.IO.File.Move(currentfilename, f2.DirectoryName + Path.DirectorySeparatorChar + this.newname);
             }
 
             return true;

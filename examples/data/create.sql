@@ -1,0 +1,1 @@
+CREATE TABLE dbo.$(Table) (Id int NOT NULL, Name nvarchar(64) NULL)

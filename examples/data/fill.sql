@@ -1,0 +1,1 @@
+INSERT INTO dbo.$(Table) (Id, Name) VALUES (1, N'$(Owner)')
