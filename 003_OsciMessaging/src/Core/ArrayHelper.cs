@@ -9,7 +9,7 @@ namespace Osci.Messaging.Core
         /// Returns a new array one element longer than original, with value at the end; original
         /// itself is never modified. A null original yields a one-element array.
         /// </summary>
-        public static T[] CreateExpanded<T>(T[] original, T value)
+        public static T[] CreateExpanded<T>(this T[] original, T value)
         {
             if (original == null)
             {

@@ -51,7 +51,7 @@ namespace Osci.Messaging.Core
         /// Converts a facade type from this library to its associated proxy type.
         /// </summary>
         /// <param name="value">The facade type to be converted.</param>
-        public static object ConvertToProxyType(object value)
+        public static object ConvertToProxyType(this object value)
         {
             if (value == null)
                 return null;

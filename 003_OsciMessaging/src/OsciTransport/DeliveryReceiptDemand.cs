@@ -14,8 +14,6 @@ namespace Osci.Messaging.OsciTransport
     /// </summary>
     public class DeliveryReceiptDemand : FacadeType<DeliveryReceiptDemandType>
     {
-        private EndpointAddress _replyTo;
-
         /// <summary>
         /// Initializes a new instance of the <see cref="DeliveryReceiptDemand"/> class.
         /// The delivery receipt is sent to the anonymous endpoint (the the client waits from an answer).
@@ -61,12 +59,10 @@ namespace Osci.Messaging.OsciTransport
         /// </summary>
         public EndpointAddress ReplyTo
         {
-            // The cache is set only by the setter, so an instance built from a proxy returns null
-            // here.
-            get { return _replyTo; }
+            // Read from Inner, so an instance built from a proxy returns the address it carries.
+            get { return EndpointAddressConverter.FromEndpointReferenceType(Inner.ReplyTo); }
             private set
             {
-                _replyTo = value;
                 Inner.ReplyTo = value == (EndpointAddress)null
                                     ? null
                                     : EndpointAddressConverter.ToEndpointReferenceType(value);

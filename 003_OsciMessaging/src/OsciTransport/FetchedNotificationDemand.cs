@@ -7,13 +7,11 @@ namespace Osci.Messaging.OsciTransport
     using OsciTransportProxy = Osci.ProxyTypes.OsciTransport;
 
     /// <summary>
-    /// Facade over the generated fetched-notification demand type; the reply address is kept both
-    /// as a WCF EndpointAddress and as its converted proxy form.
+    /// Facade over the generated fetched-notification demand type; the reply address is kept in
+    /// its converted proxy form and read back from it.
     /// </summary>
     public class FetchedNotificationDemand : FacadeType<OsciTransportProxy.FetchedNotificationDemandType>
     {
-        private EndpointAddress _replyTo;
-
         public FetchedNotificationDemand(EndpointAddress replyTo)
         {
             if (replyTo == null)
@@ -36,14 +34,12 @@ namespace Osci.Messaging.OsciTransport
         {
             get
             {
-                return _replyTo;
+                return EndpointAddressConverter.FromEndpointReferenceType(Inner.ReplyTo);
             }
 
             private set
             {
-                _replyTo = value;
-                // Inner is kept in step with the cached address, so the serialized proxy always
-                // matches what ReplyTo returns.
+                // ReplyTo reads Inner, so the serialized proxy always matches what it returns.
                 Inner.ReplyTo = 
                     value == null ? 
                         null : 

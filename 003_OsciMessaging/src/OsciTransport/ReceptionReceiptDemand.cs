@@ -14,8 +14,6 @@ namespace Osci.Messaging.OsciTransport
     /// </summary>
     public class ReceptionReceiptDemand : FacadeType<ReceptionReceiptDemandType>
     {
-        private EndpointAddress _replyTo;
-
         /// <summary>
         /// Initializes a new instance of the <see cref="ReceptionReceiptDemand"/> class.
         /// </summary>
@@ -51,12 +49,11 @@ namespace Osci.Messaging.OsciTransport
         /// </summary>
         public EndpointAddress ReplyTo
         {
-            // The cache is filled only by the setter; an instance built by the converter from a
-            // proxy returns null here even when Inner.ReplyTo holds an address.
-            get { return _replyTo; }
+            // Read from Inner, so an instance built by the converter from a proxy returns the
+            // address that Inner.ReplyTo holds.
+            get { return EndpointAddressConverter.FromEndpointReferenceType(Inner.ReplyTo); }
             private set
             {
-                _replyTo = value;
                 Inner.ReplyTo = value == (EndpointAddress)null
                                     ? null
                                     : EndpointAddressConverter.ToEndpointReferenceType(value);

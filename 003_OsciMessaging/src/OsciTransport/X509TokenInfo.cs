@@ -80,8 +80,9 @@ namespace Osci.Messaging.OsciTransport
         {
             get
             {
-                // Only this local object is read, so an instance built by the converter returns
-                // null even if Inner.X509Data is set.
+                // An instance built by the converter loads the certificate from Inner.X509Data.
+                if (_x509Data.Certificates == null && Inner.X509Data != null)
+                    _x509Data.LoadXml(Inner.X509Data);
                 if (_x509Data.Certificates == null
                     || _x509Data.Certificates.Count == 0)
                     return null;

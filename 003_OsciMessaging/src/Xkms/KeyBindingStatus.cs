@@ -11,8 +11,8 @@ namespace Osci.Messaging.Xkms
     {
         public KeyBindingStatusValue StatusValue
         {
-            get { return this.Inner.StatusValue; }
-            set { this.Inner.StatusValue = value; }
+            get { return (KeyBindingStatusValue)this.Inner.StatusValue; }
+            set { this.Inner.StatusValue = (KeyBindingEnum)value; }
         }
         /// <summary>
         /// Null in Inner gives null here, not an empty sequence. The result is a lazy projection:
