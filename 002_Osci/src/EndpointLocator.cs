@@ -62,9 +62,11 @@ namespace Osci
                     {
                         _ports.Add(port);
                     }
-                    // add each end point to end point collection
-                    foreach (var serviceEndpoint in _importer.ImportEndpoints(service))
+                    // add each end point to end point collection, named after its port (Mono's
+                    // importer does not give the endpoint the port's name)
+                    foreach (Port port in service.Ports)
                     {
+                        var serviceEndpoint = _importer.ImportEndpoint(port);
                         // Endpoints without a TypeOfBusinessScenario address header keep null here
                         // and cannot be selected by scenario.
                         TypeOfBusinessScenario tob = null;
@@ -79,7 +81,7 @@ namespace Osci
                             if(!_typeOfBusinessScenarios.Contains(tob))
                                 _typeOfBusinessScenarios.Add(tob); // add unique
                         }
-                        _endpoints.Add(new OsciEndpoint(service.Name, serviceEndpoint.Name, tob));
+                        _endpoints.Add(new OsciEndpoint(service.Name, port.Name, tob));
                     }
                 }
             }

@@ -30,9 +30,9 @@ namespace Osci.MessageChannel
             // With a null value, the header is written as an empty element with no attributes.
             if (xmlSerializable != null)
             {
-                // Suppressing the xsi namespaces keeps extra xmlns attributes out of the copied
-                // root attributes.
-                using (var reader = XmlStream.CreateReaderFrom(xmlSerializable, suppressXsiNamespaces: true))
+                // The XML declaration is left out; the serializer's xsi and xsd namespace
+                // declarations stay among the copied root attributes.
+                using (var reader = XmlStream.CreateReaderFrom(xmlSerializable, omitXmlDeclaration: true))
                 {
                     this._xml = new XmlDocument();
                     this._xml.LoadXml(reader.ReadToEnd());

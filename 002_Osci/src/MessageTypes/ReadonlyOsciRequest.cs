@@ -142,6 +142,7 @@ namespace Osci.MessageTypes
         {
           try
           {
+              bodyReader.MoveToContent();
               _body = bodyReader.ReadOuterXml();
           }
           catch (XmlException)

@@ -91,7 +91,9 @@ namespace Osci.Messaging.Serialization
                 sw = new StreamWriter(stream);
 
                 // Consumes the current node and its subtree from the caller's reader, moving the
-                // reader past it.
+                // reader past it; a reader that has not been read yet (as Mono's message body
+                // reader) is first moved to its content.
+                xmlReader.MoveToContent();
                 string content = xmlReader.ReadOuterXml();
                 sw.Write(content);
                 // Flush is needed before the copy; without it the buffered text would be missing
