@@ -7,6 +7,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using System.Text;
 using System.Web.Services.Description;
 using System.Xml;
@@ -48,7 +49,10 @@ namespace DynamicProxyLibrary
 			var client = Activator.CreateInstance(_clientType, endpoint.Binding, endpoint.Address);
 			var clientEndpoint = (ServiceEndpoint)_clientType.GetProperty("Endpoint").GetValue(client, null);
 			foreach (OperationDescription operation in clientEndpoint.Contract.Operations)
+			{
 				Unwrap(operation);
+				operation.Behaviors.Add(new EmptyReplyBehavior());
+			}
 			return new DynamicProxy(client, clientEndpoint);
 		}
 
@@ -137,6 +141,42 @@ namespace DynamicProxyLibrary
 			{
 				message.Body.WrapperName = null;
 				message.Body.WrapperNamespace = null;
+			}
+		}
+
+		/// <summary>
+		/// Reads a reply with an empty body as no result (Mono's formatter fails on it).
+		/// </summary>
+		private class EmptyReplyBehavior : IOperationBehavior, IClientMessageFormatter
+		{
+			private IClientMessageFormatter _formatter;
+
+			public void ApplyClientBehavior(OperationDescription operationDescription, ClientOperation clientOperation)
+			{
+				_formatter = clientOperation.Formatter;
+				clientOperation.Formatter = this;
+			}
+
+			public object DeserializeReply(System.ServiceModel.Channels.Message message, object[] parameters)
+			{
+				return message.IsEmpty ? null : _formatter.DeserializeReply(message, parameters);
+			}
+
+			public System.ServiceModel.Channels.Message SerializeRequest(MessageVersion messageVersion, object[] parameters)
+			{
+				return _formatter.SerializeRequest(messageVersion, parameters);
+			}
+
+			public void AddBindingParameters(OperationDescription operationDescription, BindingParameterCollection bindingParameters)
+			{
+			}
+
+			public void ApplyDispatchBehavior(OperationDescription operationDescription, DispatchOperation dispatchOperation)
+			{
+			}
+
+			public void Validate(OperationDescription operationDescription)
+			{
 			}
 		}
 

@@ -331,7 +331,11 @@ namespace OsciServer
 				message.InitialFetch == null ? null : new XElement(Osci + "InitialFetchedTime", message.InitialFetch.Value));
 		}
 
-		private static XDocument Envelope(XDocument request, string action, IEnumerable<XElement> headers, XElement body)
+		/// <summary>
+		/// A reply to the request; its ReplyTo names this endpoint, where a receipt for the reply
+		/// would go.
+		/// </summary>
+		private XDocument Envelope(XDocument request, string action, IEnumerable<XElement> headers, XElement body)
 		{
 			return new XDocument(new XElement(Soap + "Envelope",
 				new XAttribute(XNamespace.Xmlns + "soap", Soap), new XAttribute(XNamespace.Xmlns + "wsa", Wsa),
@@ -340,6 +344,7 @@ namespace OsciServer
 					new XElement(Wsa + "MessageID", "urn:uuid:" + Guid.NewGuid()),
 					Header(request, Wsa + "MessageID") == null ? null : new XElement(Wsa + "RelatesTo", (string)Header(request, Wsa + "MessageID")),
 					new XElement(Wsa + "To", new XAttribute(Soap + "mustUnderstand", "1"), "http://www.w3.org/2005/08/addressing/anonymous"),
+					new XElement(Wsa + "ReplyTo", new XElement(Wsa + "Address", "http://127.0.0.1:" + Port + "/osci")),
 					headers),
 				new XElement(Soap + "Body", body)));
 		}

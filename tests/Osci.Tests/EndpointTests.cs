@@ -88,7 +88,7 @@ namespace Osci.Tests
 			new UserNamePasswordConfigurator("user", "secret").Configure(credentials);
 			Assert.Equal("user", credentials.UserName.UserName);
 			Assert.Equal("secret", credentials.UserName.Password);
-			var certificate = TestCertificates.Create("service", TestCertificates.CreateKey(), false);
+			var certificate = TestCertificates.Create("service", TestCertificates.CreateKey());
 			new ServiceCertificateConfigurator(certificate).Configure(credentials);
 			Assert.Same(certificate, credentials.ServiceCertificate.DefaultCertificate);
 

@@ -138,7 +138,7 @@ namespace Osci.Tests
 		public void X509TokenContainer_KeepsTokensAndApplications()
 		{
 			var key = TestCertificates.CreateKey();
-			var certificate = TestCertificates.Create("token", key, false);
+			var certificate = TestCertificates.Create("token", key);
 			var container = new X509TokenContainer(
 				new X509TokenInfo(certificate, new X509TokenApplication("body", Time, "vr-1", true)) { IsValidated = true },
 				new X509TokenInfo(certificate));
@@ -164,7 +164,7 @@ namespace Osci.Tests
 		public void CompoundResult_KeepsResultsBindingsAndSignature()
 		{
 			var key = TestCertificates.CreateKey();
-			var certificate = TestCertificates.Create("xkms", key, false);
+			var certificate = TestCertificates.Create("xkms", key);
 			var binding = new KeyBinding
 			{
 				Id = "kb-1",

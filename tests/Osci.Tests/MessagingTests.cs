@@ -77,7 +77,7 @@ namespace Osci.Tests
 		public void XmlSignatureBuilder_SignsEachStreamWithRsaSha256()
 		{
 			var key = TestCertificates.CreateKey();
-			var certificate = TestCertificates.Create("signer", key, false);
+			var certificate = TestCertificates.Create("signer", key);
 			byte[] first = Encoding.UTF8.GetBytes("<body>first</body>"), second = Encoding.UTF8.GetBytes("<info>second</info>");
 			var builder = new XmlSignatureBuilder { { "body", new MemoryStream(first) }, { "info", new MemoryStream(second) } };
 
@@ -107,7 +107,7 @@ namespace Osci.Tests
 		[Fact]
 		public void XmlSignatureBuilder_RefusesOtherKeys()
 		{
-			var data = new KeyInfoX509Data(TestCertificates.Create("signer", TestCertificates.CreateKey(), false));
+			var data = new KeyInfoX509Data(TestCertificates.Create("signer", TestCertificates.CreateKey()));
 			var builder = new XmlSignatureBuilder { { "body", new MemoryStream(new byte[1]) } };
 			Assert.Throws<ArgumentException>(() => builder.CreateSignature(data, new RSACryptoServiceProvider(1024, new CspParameters(1))));
 			Assert.Throws<ArgumentException>(() => builder.CreateSignature(data, new DSACryptoServiceProvider()));

@@ -6,7 +6,10 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml;
 using System.Xml.Linq;
+using System.ServiceModel.Description;
+using Osci.Configuration;
 using Osci.MessageTypes;
+using Osci.Messaging.WsTrust;
 using Osci.Messaging.OsciTransport;
 using Osci.Messaging.Xkms;
 using Xunit;
@@ -28,7 +31,7 @@ namespace Osci.Tests
 		{
 			var key = TestCertificates.CreateKey();
 			var result = new ValidateResult(id, "http://127.0.0.1/xkms", ResultMajor.Success);
-			return new CompoundResult(new KeyInfoX509Data(TestCertificates.Create("xkms", key, false)), key, new[] { result });
+			return new CompoundResult(new KeyInfoX509Data(TestCertificates.Create("xkms", key)), key, new[] { result });
 		}
 
 		[Fact]
@@ -75,6 +78,84 @@ namespace Osci.Tests
 			Assert.Equal(messageId, (string)content.Element(OsciNs + "Stored").Attribute("MessageID"));
 			Assert.Equal("{urn:test}Payload", (string)content.Element(OsciNs + "Stored").Element(OsciNs + "Content"));
 			Assert.Equal(content.ToString(), XElement.Load(response.GetContentAsStream()).ToString());
+		}
+
+		[Fact]
+		public void Send_WithOneTimeTokenSendsTokenAndIdOnlyOnce()
+		{
+			var request = new OsciRequest(_fixture.Locate());
+			var id = new UniqueId();
+			var document = new XmlDocument();
+			var token = document.CreateElement("t", "Token", "urn:token");
+			token.InnerText = "once";
+			var response = new RequestSecurityTokenResponse { Context = "urn:context" };
+			response.AddElement(token);
+
+			request.Send(id, new RequestSecurityTokenResponseCollection { response }, Content("<A xmlns='urn:test'/>"));
+
+			var header = _fixture.LastStored.Root.Element(Soap + "Header");
+			Assert.Equal(id.ToString(), (string)header.Element(Wsa + "MessageID"));
+			var collection = header.Element((XNamespace)"http://docs.oasis-open.org/ws-sx/ws-trust/200512/" + "RequestSecurityTokenResponseCollection");
+			Assert.Equal("once", (string)collection.Descendants((XNamespace)"urn:token" + "Token").Single());
+
+			request.Send(Content("<B xmlns='urn:test'/>"));
+			header = _fixture.LastStored.Root.Element(Soap + "Header");
+			Assert.NotEqual(id.ToString(), (string)header.Element(Wsa + "MessageID"));
+			Assert.Null(header.Element((XNamespace)"http://docs.oasis-open.org/ws-sx/ws-trust/200512/" + "RequestSecurityTokenResponseCollection"));
+			Assert.Throws<ArgumentNullException>(() => request.Send(null, new RequestSecurityTokenResponseCollection(), Content("<C/>")));
+		}
+
+		private class RecordingConfigurator : IEndpointConfigurator, IClientCredentialsConfigurator
+		{
+			public long MaxReceivedMessageSize;
+			public string UserName;
+
+			public void Configure(ServiceEndpoint endpoint)
+			{
+				MaxReceivedMessageSize = ((CustomBinding)endpoint.Binding).Elements.Find<TransportBindingElement>().MaxReceivedMessageSize;
+			}
+
+			public void Configure(ClientCredentials credentials)
+			{
+				UserName = credentials.UserName.UserName;
+			}
+		}
+
+		[Fact]
+		public void Send_AppliesTheEndpointConfiguration()
+		{
+			var recorder = new RecordingConfigurator();
+			var configuration = new EndpointConfiguration { new MaxReceivedMessageSizeConfigurator(100000), new UserNamePasswordConfigurator("user", "secret") };
+			configuration.Add((IEndpointConfigurator)recorder);
+			configuration.Add((IClientCredentialsConfigurator)recorder);
+			new OsciRequest(_fixture.Locate(), configuration).Send(Content("<A xmlns='urn:test'/>"));
+			Assert.Equal(100000, recorder.MaxReceivedMessageSize);
+			Assert.Equal("user", recorder.UserName);
+		}
+
+		private class UnknownRequest : OsciRequestBase
+		{
+			public UnknownRequest(EndpointLocator locator) : base(locator, null)
+			{
+			}
+
+			protected internal override string SoapAction
+			{
+				get { return "urn:not-in-the-wsdl"; }
+			}
+
+			public OsciResponse Send()
+			{
+				return Send<OsciResponse>(Content("<A/>"));
+			}
+		}
+
+		[Fact]
+		public void Send_RefusesAnActionTheWsdlHasNoOperationFor()
+		{
+			var error = Assert.Throws<OsciException>(() => new UnknownRequest(_fixture.Locate()).Send());
+			Assert.Contains("SOAP action urn:not-in-the-wsdl", error.Message);
+			Assert.Null(error.SoapFault);
 		}
 	}
 }

@@ -16,7 +16,7 @@ namespace Osci.Tests
 			return new RSACryptoServiceProvider(1024, new CspParameters(24));
 		}
 
-		public static X509Certificate2 Create(string subject, RSACryptoServiceProvider key, bool withPrivateKey)
+		public static X509Certificate2 Create(string subject, RSACryptoServiceProvider key)
 		{
 			var builder = new X509CertificateBuilder(3)
 			{
@@ -28,10 +28,7 @@ namespace Osci.Tests
 				SubjectPublicKey = key,
 				Hash = "SHA256"
 			};
-			var certificate = new X509Certificate2(builder.Sign(key));
-			if (withPrivateKey)
-				certificate.PrivateKey = key;
-			return certificate;
+			return new X509Certificate2(builder.Sign(key));
 		}
 	}
 }

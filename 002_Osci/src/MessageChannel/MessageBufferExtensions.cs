@@ -44,9 +44,8 @@ namespace Osci.MessageChannel
             using (var stream = new MemoryStream())
             {
                 buffer.WriteMessage(stream);
-                // ToArray copies the whole stream regardless of Position, so resetting it here has
-                // no effect on the result.
-                stream.Position = 0;
+                // ToArray copies the whole stream regardless of Position, and works after Mono's
+                // WriteMessage has closed the stream.
                 bytes = stream.ToArray();
             }
         }

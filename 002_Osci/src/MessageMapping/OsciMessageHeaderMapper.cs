@@ -146,10 +146,10 @@ namespace Osci.MessageMapping
                 var header = soapHeaders[i];
                 if (header.Name == _header.Name && header.Namespace == _header.Namespace)
                 {
-                    object headerValue = soapHeaders.GetHeader(i, MessagingTypeConverter.GetProxyType(_header.ValueType));
-                    // Unlike the single case, the value is added as the proxy type, with no
-                    // ConvertToFacadeType call.
-                    list.Add(headerValue);
+                    // The handle holds a list, so the proxy type is that of the list's items.
+                    object headerValue = soapHeaders.GetHeader(i, MessagingTypeConverter.GetProxyType(_header.ValueType.GetGenericArguments()[0]));
+                    // As in the single case, the value is converted to its facade type.
+                    list.Add(MessagingTypeConverter.ConvertToFacadeType(headerValue));
                 }
             }
             // Always true, even when no matching header was found.
