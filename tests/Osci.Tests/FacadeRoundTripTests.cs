@@ -43,6 +43,16 @@ namespace Osci.Tests
 		private static readonly DateTime Time = new DateTime(2026, 12, 1, 10, 30, 0, DateTimeKind.Utc);
 
 		[Fact]
+		public void MessagingTypeConverter_RefusesTypesWithoutFacade()
+		{
+			Assert.Throws<InvalidCastException>(() => MessagingTypeConverter.ConvertToFacadeType(new object()));
+			Assert.Throws<InvalidCastException>(() => MessagingTypeConverter.ConvertToProxyType(new object()));
+			Assert.Null(MessagingTypeConverter.ConvertToFacadeType(null));
+			Assert.Equal(typeof(Proxy.OsciTransport.MsgSelector), MessagingTypeConverter.GetProxyType(typeof(MessageSelector)));
+			Assert.Equal(typeof(MessageSelector), MessagingTypeConverter.GetFacadeType(typeof(Proxy.OsciTransport.MsgSelector)));
+		}
+
+		[Fact]
 		public void MessageSelector_KeepsDatesAndNewEntriesFlag()
 		{
 			var selector = MessageSelector.SelectByDate(Time, Time.AddDays(1), true);

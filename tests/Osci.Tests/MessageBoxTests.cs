@@ -187,12 +187,7 @@ namespace Osci.Tests
 			Assert.Equal(new[] { "body", receipt.ReceiptInfo.Id }, references.Select(r => r.Uri));
 			using (var sha = SHA256.Create())
 				Assert.Equal(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(body)), references[0].DigestValue);
-			var signedInfo = new XmlDocument { PreserveWhitespace = true };
-			signedInfo.LoadXml(signature.SignedInfo.GetXml().OuterXml);
-			var c14n = new XmlDsigC14NWithCommentsTransform();
-			c14n.LoadInput(signedInfo);
-			var canonical = ((MemoryStream)c14n.GetOutput(typeof(Stream))).ToArray();
-			Assert.True(((RSACryptoServiceProvider)certificate.PublicKey.Key).VerifyData(canonical, "SHA256", signature.SignatureValue));
+			Assert.True(((RSACryptoServiceProvider)certificate.PublicKey.Key).VerifyData(TestCertificates.CanonicalSignedInfo(signature), "SHA256", signature.SignatureValue));
 		}
 	}
 }

@@ -93,11 +93,7 @@ namespace Osci.Tests
 				Assert.Equal(sha.ComputeHash(second), references[1].DigestValue);
 			}
 
-			var signedInfo = new XmlDocument { PreserveWhitespace = true };
-			signedInfo.LoadXml(signature.SignedInfo.GetXml().OuterXml);
-			var c14n = new XmlDsigC14NWithCommentsTransform();
-			c14n.LoadInput(signedInfo);
-			var canonical = ((MemoryStream)c14n.GetOutput(typeof(Stream))).ToArray();
+			var canonical = TestCertificates.CanonicalSignedInfo(signature);
 			var publicKey = (RSACryptoServiceProvider)certificate.PublicKey.Key;
 			Assert.True(publicKey.VerifyData(canonical, "SHA256", signature.SignatureValue));
 			canonical[canonical.Length / 2] ^= 1;

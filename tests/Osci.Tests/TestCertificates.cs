@@ -30,5 +30,15 @@ namespace Osci.Tests
 			};
 			return new X509Certificate2(builder.Sign(key));
 		}
+
+		/// <summary>The canonical SignedInfo of a signature, the bytes its SignatureValue signs.</summary>
+		public static byte[] CanonicalSignedInfo(System.Security.Cryptography.Xml.Signature signature)
+		{
+			var signedInfo = new System.Xml.XmlDocument { PreserveWhitespace = true };
+			signedInfo.LoadXml(signature.SignedInfo.GetXml().OuterXml);
+			var c14n = new System.Security.Cryptography.Xml.XmlDsigC14NWithCommentsTransform();
+			c14n.LoadInput(signedInfo);
+			return ((System.IO.MemoryStream)c14n.GetOutput(typeof(System.IO.Stream))).ToArray();
+		}
 	}
 }
