@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Microsoft.Build.Framework;
 using Xunit;
 
@@ -18,8 +17,6 @@ namespace BuildTasks.Tests
 		public readonly List<string> Messages = new List<string>();
 		public readonly List<string> Warnings = new List<string>();
 		public readonly List<string> Errors = new List<string>();
-
-		public string Log { get { return string.Join("\n", Messages); } }
 
 		public void LogErrorEvent(BuildErrorEventArgs e) { Errors.Add(e.Message); }
 		public void LogWarningEvent(BuildWarningEventArgs e) { Warnings.Add(e.Message); }
