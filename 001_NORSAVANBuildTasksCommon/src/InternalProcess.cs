@@ -31,12 +31,13 @@ namespace NORSAVAN.BuildTasks.Common
                 throw new ArgumentNullException("successMessage");
             loggingHelper.LogMessage(this._command + " " + this._arguments);
             var psi = new ProcessStartInfo(this._command, this._arguments) { CreateNoWindow = true, WindowStyle = ProcessWindowStyle.Minimized };
-            var p = Process.Start(psi);
+            using var p = Process.Start(psi);
             // A false WaitForExit result means the process is still running after the timeout; it
-            // is not killed. The exit code is not checked, so a process that fails quickly still
-            // counts as success.
+            // is not killed. A nonzero exit code counts as failure.
             if (p != null && p.WaitForExit(timeOut))
             {
+                if (p.ExitCode != 0)
+                    return false;
                 loggingHelper.LogMessage(successMessage);
                 return true;
             }

@@ -77,6 +77,10 @@ namespace BuildTasks.Tests
 			File.SetLastWriteTimeUtc(file, stamp);
 			Assert.True(Task(new AddConnectionString { MainConfigFile = file, Name = "Old", ConnectionString = "b" }).Execute());
 			Assert.Equal(stamp, File.GetLastWriteTimeUtc(file));
+
+			var bare = Write("app.config", "<configuration />");
+			Assert.True(Task(new AddConnectionString { MainConfigFile = bare, Name = "New", ConnectionString = "a" }).Execute());
+			Assert.Equal("a", ((XmlElement)Load(bare).SelectSingleNode("/configuration/connectionStrings/add[@name='New']")).GetAttribute("connectionString"));
 		}
 
 		[Fact]

@@ -16,7 +16,7 @@ namespace BuildTasks.Tests
 			var old = Write("dst/a.txt", "old a");
 			File.SetAttributes(old, FileAttributes.ReadOnly);
 
-			Assert.True(Task(new CopyFiles { SourceFiles = a + ";" + b + ";" + Path.Combine(Dir, "none.txt"), DestinationDirectory = Path.Combine(Dir, "dst") }).Execute());
+			Assert.True(Task(new CopyFiles { SourceFiles = a + ";;" + b + ";" + Path.Combine(Dir, "none.txt") + ";", DestinationDirectory = Path.Combine(Dir, "dst") }).Execute());
 
 			Assert.Equal("new a", File.ReadAllText(old));
 			Assert.Equal("b", File.ReadAllText(Path.Combine(Dir, "dst", "b.txt")));
@@ -51,7 +51,7 @@ namespace BuildTasks.Tests
 		public void RenameDelete_ReportsTheOriginalNamesOfDeletedFiles()
 		{
 			var a = Write("a.txt", "a");
-			var task = Task(new RenameDelete { FileNames = a + ";" + Path.Combine(Dir, "missing.txt") });
+			var task = Task(new RenameDelete { FileNames = a + ";;" + Path.Combine(Dir, "missing.txt") + ";" });
 			Assert.True(task.Execute());
 			Assert.Equal(a, task.DeletedFiles);
 			Assert.Empty(Directory.GetFiles(Dir));
@@ -67,7 +67,7 @@ namespace BuildTasks.Tests
 			Write("asm/notes.txt", "text");
 			var report = Path.Combine(Dir, "report.csv");
 
-			Assert.True(Task(new ReportAssemblies { AssemblyDirectories = dir, ReportFile = report }).Execute());
+			Assert.True(Task(new ReportAssemblies { AssemblyDirectories = dir + ";", ReportFile = report }).Execute());
 
 			var lines = File.ReadAllLines(report);
 			Assert.Equal(2, lines.Length);
@@ -82,7 +82,7 @@ namespace BuildTasks.Tests
 			var source = Write("in.sql", "x 'A.Type, NORSAVAN.Common, Version=0.1.0.0, Culture=neutral, PublicKeyToken=abc' y\n'B.Type, Unknown, PublicKeyToken=abc'\nplain\n");
 			var destination = Write("out.sql", "");
 
-			Assert.True(Task(new UpdateQualifiedNames { AssemblyDirectories = AssemblyDirectory, SqlSourceFiles = source, SqlDestinationFiles = destination }).Execute());
+			Assert.True(Task(new UpdateQualifiedNames { AssemblyDirectories = AssemblyDirectory + ";", SqlSourceFiles = source + ";", SqlDestinationFiles = destination }).Execute());
 
 			var lines = File.ReadAllLines(destination);
 			Assert.Equal("x 'A.Type, " + typeof(NORSAVAN.Common.Extensions.XmlExtensions).Assembly.FullName + "' y", lines[0]);

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text.RegularExpressions;
 using NORSAVAN.BuildTasks.Common.BizTalk;
 using NORSAVAN.BuildTasks.Common.MSI;
 using NORSAVAN.BuildTasks.Common.SourceControl.Workspaces;
@@ -13,10 +14,18 @@ namespace BuildTasks.Tests
 		public void Install_And_Uninstall_RunMsiexecForEachPackage()
 		{
 			var log = FakeProgram("msiexec");
-			Assert.True(Task(new Install { Packages = "a.msi;b.msi" }).Execute());
+			Assert.True(Task(new Install { Packages = "a b.msi;b.msi" }).Execute());
 			Assert.True(Task(new Uninstall { Packages = "a.msi" }).Execute());
-			Assert.Equal(new[] { "/package a.msi /passive", "/package b.msi /passive", "/uninstall a.msi /passive" }, File.ReadAllLines(log));
-			Assert.Contains("msiexec /package b.msi /passive done successfully", Engine.Messages);
+			Assert.Equal(new[] { "/package a b.msi /passive", "/package b.msi /passive", "/uninstall a.msi /passive" }, File.ReadAllLines(log));
+			Assert.Contains("msiexec /package \"a b.msi\" /passive", Engine.Messages);
+			Assert.Contains("msiexec /package \"b.msi\" /passive done successfully", Engine.Messages);
+
+			// A failing package stops the task before the next one.
+			FakeProgram("msiexec", 1603);
+			Assert.False(Task(new Install { Packages = "c.msi;d.msi" }).Execute());
+			Assert.Equal("/package c.msi /passive", File.ReadAllLines(log)[3]);
+			Assert.Equal(4, File.ReadAllLines(log).Length);
+			Assert.Equal("Failed to start msiexec /package \"c.msi\" /passive", Assert.Single(Engine.Errors));
 		}
 
 		[Fact]
@@ -30,7 +39,11 @@ namespace BuildTasks.Tests
 
 			Assert.True(Task(new ApplicationUninstaller { ApplicationName = "App", HideWindow = true }).Execute());
 
-			Assert.Equal(new[] { "/Uninstall " + product + " /passive" }, File.ReadAllLines(log));
+			Assert.Matches("^/Uninstall " + product + " /passive /log " + Regex.Escape(Dir) + "/[0-9]+-" + product + "\\.log$", Assert.Single(File.ReadAllLines(log)));
+
+			FakeProgram("msiexec", 1603);
+			Assert.False(Task(new ApplicationUninstaller { ApplicationName = "App" }).Execute());
+			Assert.StartsWith("Failed to start msiexec /Uninstall " + product, Assert.Single(Engine.Errors));
 		}
 
 		[Fact]

@@ -15,7 +15,7 @@ namespace BuildTasks.Tests
 			var two = Write("two.sql", "INSERT INTO $(T) VALUES ($(V))");
 			var properties = Write("p.xml", "<Properties><Property Name='$(T)'>Orders</Property><Property Name='$(V)'>7</Property></Properties>");
 
-			Assert.True(Task(new ExecuteCollection { ConnectionString = "Server=localhost", Scripts = one + ";" + two, PropertyFile = properties }).Execute());
+			Assert.True(Task(new ExecuteCollection { ConnectionString = "Server=localhost", Scripts = one + ";" + two + ";", PropertyFile = properties }).Execute());
 
 			Assert.Contains("CREATE TABLE Orders (Id int)", Engine.Messages);
 			Assert.Contains("INSERT INTO Orders VALUES (7)", Engine.Messages);
@@ -65,10 +65,12 @@ namespace BuildTasks.Tests
 		[Fact]
 		public void UpdateAssemblyQualifiedNames_ReplacesStaleTokensInPlace()
 		{
-			var file = Write("s.sql", "'T, NORSAVAN.Common, Version=1.0.0.0, Culture=neutral, PublicKeyToken=abc'\nSELECT 1\n");
+			// The name holds "n_", and a working copy of an earlier run is left over.
+			var file = Write("run_s.sql", "'T, NORSAVAN.Common, Version=1.0.0.0, Culture=neutral, PublicKeyToken=abc'\nSELECT 1\n");
+			Write("n_run_s.sql", "stale\r\n");
 			Assert.True(Task(new UpdateAssemblyQualifiedNames { SqlFileName = file, AssemblyDirectory = AssemblyDirectory }).Execute());
 			Assert.Equal("'T, NORSAVAN.Common, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null'\r\nSELECT 1\r\n", File.ReadAllText(file));
-			Assert.Equal(new[] { "s.sql" }, Array.ConvertAll(Directory.GetFiles(Dir), Path.GetFileName));
+			Assert.Equal(new[] { "run_s.sql" }, Array.ConvertAll(Directory.GetFiles(Dir), Path.GetFileName));
 		}
 
 		[Fact]

@@ -15,7 +15,7 @@ namespace NORSAVAN.BuildTasks.Common.BizTalk
 
         private const string _installer = "msiexec";
 
-        private const string _argumentsTemplate = "/Uninstall {0} /passive";
+        private const string _argumentsTemplate = "/Uninstall {0} /passive /log \"{1}\"";
 
         private const string _logFileTemplate = "{0}-{1}.log";
 
@@ -43,8 +43,7 @@ namespace NORSAVAN.BuildTasks.Common.BizTalk
                     Guid appId;
                     if (TryParse(subFolder.Name, out appId))
                     {
-                        // The ticks prefix keeps log names unique; the template has no {1} slot,
-                        // so logFile is never passed to msiexec.
+                        // The ticks prefix keeps log names unique; msiexec writes its log there.
                         var logFile = Path.Combine(
                             logDirectory.FullName,
                             string.Format(
@@ -64,9 +63,13 @@ namespace NORSAVAN.BuildTasks.Common.BizTalk
                                                                 : ProcessWindowStyle.Normal;
                             base.Log.LogMessage(Resources.DeinstallationStartedMessage, appId, subFolder.FullName);
                             process.Start();
-                            // Waits without a timeout, and the exit code is not checked, so a
-                            // failed uninstall is still logged as successful.
+                            // Waits without a timeout; a nonzero exit code fails the task.
                             process.WaitForExit();
+                            if (process.ExitCode != 0)
+                            {
+                                base.Log.LogError(Resources.MsiFailedMessage, _installer, process.StartInfo.Arguments);
+                                return false;
+                            }
                             base.Log.LogMessage(Resources.DeinstallationSuccessfullyMessage);
                         }
                         finally

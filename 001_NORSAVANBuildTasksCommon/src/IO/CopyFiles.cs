@@ -27,8 +27,8 @@ namespace NORSAVAN.BuildTasks.Common.IO
                 return true;
             }
 
-			// Splits on the separator's single character.
-			var sourceFiles = SourceFiles.Split(_seperator[0]).Select(fileName => new FileInfo(fileName)).ToArray();
+			// Splits on the separator's single character; empty entries are dropped.
+			var sourceFiles = SourceFiles.Split(new[] { _seperator[0] }, StringSplitOptions.RemoveEmptyEntries).Select(fileName => new FileInfo(fileName)).ToArray();
             foreach (var file in sourceFiles)
             {
                 CopyFile(file, GetDestinationFile(file,DestinationDirectory));

@@ -27,10 +27,10 @@ namespace NORSAVAN.BuildTasks.Common.IO
             if (string.IsNullOrEmpty(this.FileNames))
                 return true;
 
-            // Only the first character of the separator is used, so entries are split on ';' and
-            // empty entries become FileInfo objects whose Exists check fails and are skipped.
+            // Only the first character of the separator is used, so entries are split on ';';
+            // empty entries are dropped.
             var allFileNamesFiles =
-                this.FileNames.Split(new[] { _seperator[0] })
+                this.FileNames.Split(new[] { _seperator[0] }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(fileName => new FileInfo(fileName));
 
             var deletedFiles = new List<string>();

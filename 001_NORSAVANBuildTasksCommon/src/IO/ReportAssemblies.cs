@@ -34,7 +34,7 @@ namespace NORSAVAN.BuildTasks.Common.IO
 			using (var reportStream = fileInfo.CreateText())
 			{
 				reportStream.WriteLine(_header);
-				foreach (var directory in AssemblyDirectories.Split(';').Select(path => new DirectoryInfo(path)))
+				foreach (var directory in AssemblyDirectories.Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries).Select(path => new DirectoryInfo(path)))
 				{
 					ReportDirectory(reportStream, directory);
 				}

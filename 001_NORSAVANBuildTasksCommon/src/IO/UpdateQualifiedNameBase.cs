@@ -47,7 +47,7 @@ namespace NORSAVAN.BuildTasks.Common.IO
 			// The split list is built once and cached, so later changes to AssemblyDirectories are
 			// not picked up.
 			if (_directories.Count == 0)
-				_directories.AddRange(AssemblyDirectories.Split(';').Select(path => new DirectoryInfo(path)));
+				_directories.AddRange(AssemblyDirectories.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(path => new DirectoryInfo(path)));
 			return _directories;
 		}
 

@@ -21,8 +21,8 @@ namespace NORSAVAN.BuildTasks.Common.IO
 
 		protected override bool OnExecute()
 		{
-			var sourceFiles = SqlSourceFiles.Split(';').Select(file => new FileInfo(file)).ToArray();
-			var destinationFiles = SqlDestinationFiles.Split(';').Select(file => new FileInfo(file)).ToArray();
+			var sourceFiles = SqlSourceFiles.Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries).Select(file => new FileInfo(file)).ToArray();
+			var destinationFiles = SqlDestinationFiles.Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries).Select(file => new FileInfo(file)).ToArray();
 			// The lists must match one to one; otherwise nothing is written.
 			if (sourceFiles.Length != destinationFiles.Length)
 			{

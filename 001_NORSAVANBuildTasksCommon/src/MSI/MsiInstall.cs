@@ -47,10 +47,10 @@ namespace NORSAVAN.BuildTasks.Common.MSI
 	public class Install:MsiBaseTask
 	{
 		/// <summary>
-		/// For package "a.msi" the arguments become "/package a.msi /passive". The package path is
-		/// inserted unquoted.
+		/// For package a.msi the arguments become /package "a.msi" /passive. The package path is
+		/// quoted, so a path containing spaces stays one argument.
 		/// </summary>
-		private const string _arguments = "/package {0} /passive";
+		private const string _arguments = "/package \"{0}\" /passive";
 
 		/// <summary>
 		/// Creates the arguments.

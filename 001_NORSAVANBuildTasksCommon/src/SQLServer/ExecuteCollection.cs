@@ -44,7 +44,7 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
 			var variables=GetVariables(PropertyFile);
 			// Every script gets the same variables. The first script that fails is logged and
 			// stops the rest.
-			foreach (var fileName in Scripts.Split(';'))
+			foreach (var fileName in Scripts.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
                 try
                 {
@@ -53,7 +53,8 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
                     {
                         using (var helper = new SqlScriptHelper(new DirectoryInfo(Environment.CurrentDirectory), stream, variables, ConnectionString, this))
                         {
-                            helper.Execute();
+                            if (!helper.Execute())
+                                return false;
                         }
                     }
                 }

@@ -84,7 +84,8 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
 
                 using (var helper = new SqlScriptHelper(new DirectoryInfo(Environment.CurrentDirectory), stream, parameters, ConnectionString,this))
                 {
-                    helper.Execute();
+                    if (!helper.Execute())
+                        return false;
                 }
                 stream.Close();
             }

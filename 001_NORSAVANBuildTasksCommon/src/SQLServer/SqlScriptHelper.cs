@@ -29,7 +29,7 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
 			_task = task;
 		}
 
-		public void Execute()
+		public bool Execute()
 		{
 			// The full script is logged at low importance, so any substituted values show up in
 			// detailed build logs.
@@ -46,7 +46,7 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
 				HostObject = _task.HostObject,
 				BuildEngine = _task.BuildEngine,
 			};
-			task.Execute();
+			return task.Execute();
 		}
 
 		~SqlScriptHelper()
@@ -60,7 +60,7 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
 		}
 
 		/// <summary>
-		/// Only refreshes the file info here; the temporary file itself stays on disk.
+		/// Removes the temporary script file.
 		/// </summary>
 		private void Dispose(bool disposing)
 		{
@@ -70,6 +70,7 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
 				return;
 
 			_temporaryScriptFile.Refresh();
+			_temporaryScriptFile.Delete();
 		}
 
 		private static StringBuilder GetScriptContent(Stream stream)

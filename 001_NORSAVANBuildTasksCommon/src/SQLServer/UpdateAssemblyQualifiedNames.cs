@@ -65,13 +65,15 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
                 }
                 else
                 {
-                    // Replace removes every "n_" in the name, so a file name that already contains
-                    // "n_" gets a different name.
-                    newname = tempsplit[x].Replace("n_", string.Empty);
+                    // Only the "n_" prefix is removed, so a name that contains "n_" keeps it.
+                    newname = tempsplit[x].Substring(2);
                 }
 
                 currentfilename = currentfilename + tempsplit[x];
             }
+
+            // A working copy left over from an earlier run is removed before lines are appended.
+            File.Delete(currentfilename);
 
             var file = new System.IO.FileInfo(this.SqlFileName);
             using (StreamReader outFile = file.OpenText())
@@ -160,8 +162,8 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
         }
 
         /// <summary>
-        /// Opens and closes the file for every line and appends, so a working file left over from
-        /// an earlier run is extended rather than replaced.
+        /// Opens and closes the file for every line and appends; OnExecute removes a working file
+        /// left over from an earlier run first.
         /// </summary>
         public void AppendFile(string sFilename, string sLines)
         {

@@ -46,7 +46,7 @@ namespace NORSAVAN.BuildTasks.Common.Tools
 				// The solution is quoted so a path with spaces stays one argument, e.g.
 				// "\"C:\\src\\A.sln\" /Build Release"; the executable is passed as it is (Process
 				// quotes it on Windows, and Mono does not take a quoted file name).
-				var process = CreateProcess(VisualStuido, "\"" + solution + "\" /Build " + BuildType, Environment.CurrentDirectory);
+				using var process = CreateProcess(VisualStuido, "\"" + solution + "\" /Build " + BuildType, Environment.CurrentDirectory);
                 Log.LogMessage(process.StartInfo.FileName + " " + process.StartInfo.Arguments);
 				process.Start();
 				// Asynchronous reading can only begin after Start. Each output line reaches the

@@ -20,10 +20,10 @@ namespace NORSAVAN.BuildTasks.Common.ActiveDirectory.User
 
 		public override bool Execute()
 		{
-			var directoryEntry = new DirectoryEntry(DirectoryPath);
+			using var directoryEntry = new DirectoryEntry(DirectoryPath);
 			var entries = directoryEntry.Children;
 			// Find throws when the user does not exist, so a missing user fails the task.
-			var child = entries.Find(UserName);
+			using var child = entries.Find(UserName);
 			entries.Remove(child);
 			Log.LogMessage(Resources.UserSuccessfullyDeleted);
 			return true;

@@ -3,6 +3,7 @@ namespace NORSAVAN.BuildTasks.Common.Configuration.Machine
     using System.IO;
     using System.Xml;
     using NORSAVAN.BuildTasks.Common.Properties;
+    using NORSAVAN.Common.Extensions;
     using Microsoft.Build.Framework;
 
     public abstract class AlterConnectionStringBase : MachineConfigBase
@@ -37,9 +38,10 @@ namespace NORSAVAN.BuildTasks.Common.Configuration.Machine
             {
                 var document = new XmlDocument();
                 document.Load(file.FullName);
-                // Either node may be null when the section or the named entry is absent; the
-                // override has to deal with that.
-                var connectionStringsNode = document.SelectSingleNode(_xpathConnectionString) as XmlElement;
+                // A missing section is created; the named entry may be null when it is absent, and
+                // the override has to deal with that.
+                var connectionStringsNode = document.SelectSingleNode(_xpathConnectionString) as XmlElement
+                    ?? document.DocumentElement.CreateAndAppendElement("connectionStrings");
                 // Name is placed inside the quoted XPath as it is, so a name containing an
                 // apostrophe breaks the query.
                 var connectionStringNode = document.SelectSingleNode(string.Format(_xpathItem, this.Name)) as XmlElement;

@@ -32,7 +32,7 @@ namespace NORSAVAN.BuildTasks.Common.SourceControl.Workspaces
         /// Quotes are removed and trailing backslashes trimmed, so a trailing \ cannot escape the
         /// closing quote; null becomes "".
         /// </summary>
-        private static string QuoteArgument(string value)
+        internal static string QuoteArgument(string value)
         {
             return "\"" + (value ?? string.Empty).Replace("\"", string.Empty).TrimEnd('\\') + "\"";
         }

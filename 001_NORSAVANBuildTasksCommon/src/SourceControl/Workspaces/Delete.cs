@@ -17,7 +17,7 @@ namespace NORSAVAN.BuildTasks.Common.SourceControl.Workspaces
 		{
 			// With no name given, the workspace is assumed to be named after the host.
 			WorkspaceName = string.IsNullOrEmpty(WorkspaceName) ? Dns.GetHostName() : WorkspaceName;
-			var arguments = string.Format("workspace /delete {0} /s:{1} /noprompt", WorkspaceName, Server);
+			var arguments = string.Format("workspace /delete {0} /s:{1} /noprompt", Create.QuoteArgument(WorkspaceName), Create.QuoteArgument(Server));
 			var message = string.Format(Resources.WorkspaceSuccessfullyDeletedMessage, WorkspaceName);
 			var process = new InternalProcess(Settings.Default.TeamServer, arguments);
 			// Gives the process 10000, presumably milliseconds, to finish.
