@@ -102,6 +102,7 @@ namespace Osci.Tests
 			Assert.Equal("http://127.0.0.1:1/sender", fetched.From.Uri.ToString());
 			var extra = fetched.AdditionalHeaders.Single(h => h.Name == "Extra");
 			Assert.Equal("urn:extra", extra.Namespace);
+			Assert.Equal("extra value", new MessageHeaders(MessageVersion.Soap12WSAddressing10) { (MessageHeader)extra }.GetHeader<string>(0));
 			Assert.Equal("<Letter xmlns=\"urn:test\"><Line>Dear reader</Line></Letter>", fetched.Body);
 			var envelope = XDocument.Load(response.GetFetchedMessageAsStream());
 			Assert.Equal(_fixture.Server.Messages.Single(m => (string)m.Root.Element(Soap + "Header").Element(Wsa + "MessageID") == sentId.ToString()).ToString(), envelope.ToString());

@@ -69,6 +69,38 @@ namespace Osci.Tests
 			Assert.All(importer.Errors, e => Assert.True(e.IsWarning && e.Message.Contains("not implemented"), e.Message));
 		}
 
+		private class BindingContext : PolicyConversionContext
+		{
+			private readonly PolicyAssertionCollection _assertions;
+
+			public BindingContext(XmlElement[] assertions) : base(new ServiceEndpoint(new ContractDescription("C")))
+			{
+				_assertions = new PolicyAssertionCollection(assertions);
+			}
+
+			public override BindingElementCollection BindingElements { get { return new BindingElementCollection(); } }
+			public override PolicyAssertionCollection GetBindingAssertions() { return _assertions; }
+			public override PolicyAssertionCollection GetOperationBindingAssertions(OperationDescription operation) { return null; }
+			public override PolicyAssertionCollection GetMessageBindingAssertions(MessageDescription message) { return null; }
+			public override PolicyAssertionCollection GetFaultBindingAssertions(FaultDescription fault) { return null; }
+		}
+
+		[Fact]
+		public void WsSecurityPolicy12Claims_MoveIntoTheirOwnTokensTemplate()
+		{
+			const string token = "<sp:IssuedToken><wst:Claims Dialect='urn:{0}'/><sp:RequestSecurityTokenTemplate/></sp:IssuedToken>";
+			var document = new XmlDocument();
+			document.LoadXml("<wsp:Policy xmlns:wsp='http://schemas.xmlsoap.org/ws/2004/09/policy' xmlns:sp='http://docs.oasis-open.org/ws-sx/ws-securitypolicy/200702' xmlns:wst='http://docs.oasis-open.org/ws-sx/ws-trust/200512'>" +
+				"<sp:SupportingTokens>" + string.Format(token, "a") + "</sp:SupportingTokens>" +
+				"<sp:EndorsingSupportingTokens>" + string.Format(token, "b") + string.Format(token, "c") + "</sp:EndorsingSupportingTokens></wsp:Policy>");
+
+			new WsSecurityPolicy12ClaimsImportPreprocessor().ImportPolicy(new WsdlImporter(new MetadataSet()), new BindingContext(document.DocumentElement.ChildNodes.OfType<XmlElement>().ToArray()));
+
+			var templates = document.GetElementsByTagName("RequestSecurityTokenTemplate", "http://docs.oasis-open.org/ws-sx/ws-securitypolicy/200702").OfType<XmlElement>();
+			Assert.Equal(new[] { "urn:a", "urn:b", "urn:c" }, templates.Select(t => ((XmlElement)t.SelectSingleNode("*")).GetAttribute("Dialect")));
+			Assert.Equal(3, document.GetElementsByTagName("Claims", "http://docs.oasis-open.org/ws-sx/ws-trust/200512").Count);
+		}
+
 		[Fact]
 		public void PolicyProtectionRequirements_UnionAnswersForEveryScope()
 		{

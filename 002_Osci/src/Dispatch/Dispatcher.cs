@@ -42,7 +42,6 @@ namespace Osci.Dispatch
 				// The proxy is built once per dispatcher and reused; only the operation behavior
 				// is replaced per call.
 				CreateProxy();
-				ConfigureProxy();
 				
 				var requestMapper = new RequestMapper(osciRequest, contentStream);
 				var responseMapper = new ResponseMapper(osciResponse);
@@ -70,6 +69,7 @@ namespace Osci.Dispatch
 				// requirements used later in PrepareServiceOperation.
 				_policyProtectionRequirements = new PolicyProtectionRequirementsCollection();
 				_proxy = DynamicProxyManager.GetProxy(_endpointLocator, _policyProtectionRequirements, GetEndpointConfigurators());
+				ConfigureProxy();
 			}
 		}
 
@@ -80,8 +80,8 @@ namespace Osci.Dispatch
 
 		private void ConfigureProxy()
 		{
-			// Credentials are reapplied on every dispatch, so each configurator runs once per
-			// call, not once per proxy.
+			// Credentials are applied once per proxy, before its first call opens it; an opened
+			// proxy's credentials are read-only.
 			var clientCredentials = _proxy.GetProperty("ClientCredentials") as ClientCredentials;
 			if (clientCredentials != null)
 			{

@@ -49,7 +49,7 @@ namespace Osci.Dispatch
 			Message originalMessage = _originalFormatter.SerializeRequest(messageVersion, parameters);
 			Message mappedMessage = _requestMapper.MapRequest(originalMessage);
 
-			_cachedOriginalRequest = originalMessage;
+			_cachedOriginalRequest = parameters.FirstOrDefault();
 			_cachedMappedRequest = mappedMessage;
 
 			return mappedMessage;

@@ -97,6 +97,7 @@ namespace Osci.MessageMapping
           // Fragment conformance allows header contents that have several or no root elements.
           xmlWriter = XmlWriter.Create(stringWriter, new XmlWriterSettings { ConformanceLevel = ConformanceLevel.Fragment });
           rawHeaders.WriteHeaderContents(i, xmlWriter);
+          xmlWriter.Flush();
           unmappedHeaders.Add(MessageHeader.CreateHeader(unmappedHeaderInfo.Name, unmappedHeaderInfo.Namespace, sb.ToString()));
         }
         finally

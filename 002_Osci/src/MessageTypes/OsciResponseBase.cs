@@ -73,8 +73,8 @@ namespace Osci.MessageTypes
 
       var soapBody = SoapMessage.CreateMessage();
       var bodyReader = soapBody.GetReaderAtBodyContents();
-      // Closing the message is not expected to end the reader, which the caller must dispose.
-      soapBody.Close();
+      // The message, a copy of the buffer, stays open: closing it would end the reader, which
+      // the caller must dispose.
       return bodyReader;
     }
   }

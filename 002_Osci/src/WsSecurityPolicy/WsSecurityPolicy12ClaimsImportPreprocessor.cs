@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml;
 using System.ServiceModel.Description;
 
@@ -33,8 +34,8 @@ namespace Osci.WsSecurityPolicy
         }
 
         /// <summary>
-        /// The "//" XPath searches the whole owner document and not just this assertion. Only the
-        /// first Claims match and the first template are handled on each call.
+        /// Searches this assertion only; each IssuedToken's Claims move into that token's own
+        /// template.
         /// </summary>
         private static void ProcessAssertion(XmlElement assertion)
         {
@@ -43,11 +44,9 @@ namespace Osci.WsSecurityPolicy
             namespaceManager.AddNamespace("wst", _wsTrustNamespace);
 
             //  Intercept all Claim requirements and move them into the WS-Trust Request template
-            var claims = assertion.SelectSingleNode("//sp:IssuedToken/wst:Claims", namespaceManager) as XmlElement;
-
-            if (claims != null)
+            foreach (var claims in assertion.SelectNodes("descendant-or-self::sp:IssuedToken/wst:Claims", namespaceManager).OfType<XmlElement>().ToList())
             {
-                var templateRequest = assertion.SelectSingleNode("//sp:IssuedToken/sp:RequestSecurityTokenTemplate", namespaceManager) as XmlElement;
+                var templateRequest = claims.ParentNode.SelectSingleNode("sp:RequestSecurityTokenTemplate", namespaceManager) as XmlElement;
 
                 // Without a template there is nowhere to move the claims to, so the assertion is
                 // reported as an import error and left unchanged.
