@@ -201,6 +201,7 @@ namespace Osci.Tests
 			Assert.Equal(ResultMinor.Incomplete, copiedResult.ResultMinor);
 			Assert.Equal("req-1", copiedResult.RequestId);
 			Assert.Equal(new byte[] { 9 }, copiedResult.Nonce);
+			Assert.Null(copiedResult.Signature);
 			var copiedBinding = copiedResult.KeyBindings.Single();
 			Assert.Equal("kb-1", copiedBinding.Id);
 			Assert.Equal(KeyBindingStatusValue.Invalid, copiedBinding.Status.StatusValue);

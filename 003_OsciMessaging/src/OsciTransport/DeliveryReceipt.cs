@@ -54,10 +54,11 @@ namespace Osci.Messaging.OsciTransport
                     // every access.
                     if (signatureElement != null)
                     {
-                        _signature = new Signature();
+                        var signature = new Signature();
                         // LoadXml throws a CryptographicException when the element is not a valid
-                        // XML signature.
-                        _signature.LoadXml(signatureElement);
+                        // XML signature; the field is set only once it has loaded.
+                        signature.LoadXml(signatureElement);
+                        _signature = signature;
                     }
                 }
 

@@ -67,8 +67,9 @@ namespace Osci.Messaging.OsciTransport
                     System.Xml.XmlElement x = Inner.Signature;
                     if (x != null)
                     {
-                        _signature = new Signature();
-                        _signature.LoadXml(x);
+                        var signature = new Signature();
+                        signature.LoadXml(x);
+                        _signature = signature;
                     }
                 }
 

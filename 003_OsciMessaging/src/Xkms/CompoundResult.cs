@@ -194,8 +194,9 @@ namespace Osci.Messaging.Xkms
                     var signatureXmlElement = ArrayHelper.FirstOrDefault(((XkmsProxy.MessageAbstractType)Inner).Signature);
                     if (signatureXmlElement != null)
                     {
-                        _signature = new Signature();
-                        _signature.LoadXml(signatureXmlElement);
+                        var signature = new Signature();
+                        signature.LoadXml(signatureXmlElement);
+                        _signature = signature;
                     }
                 }
 

@@ -87,11 +87,12 @@ namespace Osci.Messaging.Xkms
                 if (_signature == null)
                 {
                     // Only the first signature element is used; any further ones are ignored.
-                    XmlElement signatureElement = this.Inner.Signature.FirstOrDefault();
+                    XmlElement signatureElement = ArrayHelper.FirstOrDefault(this.Inner.Signature);
                     if (signatureElement != null)
                     {
-                        _signature = new Signature();
-                        _signature.LoadXml(signatureElement);
+                        var signature = new Signature();
+                        signature.LoadXml(signatureElement);
+                        _signature = signature;
                     }
                 }
                 return _signature;
