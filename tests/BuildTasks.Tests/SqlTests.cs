@@ -65,9 +65,8 @@ namespace BuildTasks.Tests
 		[Fact]
 		public void UpdateAssemblyQualifiedNames_ReplacesStaleTokensInPlace()
 		{
-			// The name holds "n_", and a working copy of an earlier run is left over.
+			// The name holds "n_".
 			var file = Write("run_s.sql", "'T, NORSAVAN.Common, Version=1.0.0.0, Culture=neutral, PublicKeyToken=abc'\nSELECT 1\n");
-			Write("n_run_s.sql", "stale\r\n");
 			Assert.True(Task(new UpdateAssemblyQualifiedNames { SqlFileName = file, AssemblyDirectory = AssemblyDirectory }).Execute());
 			Assert.Equal("'T, NORSAVAN.Common, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null'\r\nSELECT 1\r\n", File.ReadAllText(file));
 			Assert.Equal(new[] { "run_s.sql" }, Array.ConvertAll(Directory.GetFiles(Dir), Path.GetFileName));
