@@ -107,21 +107,22 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
 
 		    /// <summary>
 		    /// The keys are literal placeholders replaced in the embedded script, so their
-		    /// numbering must match that script. NotAfter is formatted with the current culture.
+		    /// numbering must match that script. NotAfter is formatted with the current culture; text
+		    /// values have their apostrophes doubled, as they stand inside N'...' literals there.
 		    /// </summary>
 		    private Dictionary<string, string> CreateParameters(X509Certificate2 certificate)
 		    {
 		        return new Dictionary<string, string>
 		                            { 
-		                                { "{0}", Name },
-		                                { "{1}", certificate.Issuer },
+		                                { "{0}", Name.Replace("'", "''") },
+		                                { "{1}", certificate.Issuer.Replace("'", "''") },
 		                                { "{2}", certificate.SerialNumber },
 		                                { "{3}", certificate.NotAfter.ToString() },
 		                                { "{4}", certificate.Thumbprint },
-		                                { "{5}", certificate.Subject },
-		                                { "{6}", Store },
-		                                { "{7}", Category },
-		                                { "{8}", CertificatePath }
+		                                { "{5}", certificate.Subject.Replace("'", "''") },
+		                                { "{6}", Store.Replace("'", "''") },
+		                                { "{7}", Category.Replace("'", "''") },
+		                                { "{8}", CertificatePath.Replace("'", "''") }
 		                            };
 		    }
 		}
