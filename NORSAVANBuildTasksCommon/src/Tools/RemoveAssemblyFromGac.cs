@@ -48,7 +48,7 @@ namespace NORSAVAN.BuildTasks.Common.Tools
                 try
                 {
                     publish.GacRemove(assemblyFile);
-                    base.Log.LogMessage(string.Format(Resources.AssemblyUninstalledMessage, assemblyFile), new object[0]);
+                    base.Log.LogMessage(string.Format(Resources.AssemblyUninstalledMessage, assemblyFile));
                 }
                 catch (Exception ex)
                 {

@@ -45,8 +45,7 @@ namespace Osci.Messaging.OsciTransport
         /// <param name="requireEchoRequest">if set to <c>true</c> [require echo request].</param>
         public DeliveryReceiptDemand(EndpointAddress replyTo, bool requireQualifiedTimestamp, bool requireEchoRequest)
         {
-            // The cast to EndpointAddress selects its equality operator for the null check.
-            if (replyTo == (EndpointAddress)null)
+            if (replyTo == null)
                 throw new ArgumentNullException("replyTo");
 
             ReplyTo = replyTo;
@@ -63,7 +62,7 @@ namespace Osci.Messaging.OsciTransport
             get { return EndpointAddressConverter.FromEndpointReferenceType(Inner.ReplyTo); }
             private set
             {
-                Inner.ReplyTo = value == (EndpointAddress)null
+                Inner.ReplyTo = value == null
                                     ? null
                                     : EndpointAddressConverter.ToEndpointReferenceType(value);
             }

@@ -75,9 +75,8 @@ namespace Osci.Messaging.OsciTransport
         {
             get
             {
-                // The cast to UniqueId picks the reference-typed null comparison; the facade is
-                // built from Inner only once and then reused.
-                if (_messageId == (UniqueId)null
+                // The facade is built from Inner only once and then reused.
+                if (_messageId == null
                     && Inner.MessageID != null)
                     _messageId =
                         new UniqueId(Inner.MessageID.Value);
@@ -89,7 +88,7 @@ namespace Osci.Messaging.OsciTransport
                 _messageId = value;
                 // A null MessageId removes the element from Inner instead of writing an empty
                 // value.
-                Inner.MessageID = value == (UniqueId)null
+                Inner.MessageID = value == null
                                     ? null
                                     : new AttributedURIType() { Value = value.ToString() };
             }
@@ -128,7 +127,7 @@ namespace Osci.Messaging.OsciTransport
             {
                 // If Inner.To is also missing, this stays null and the conversion is repeated on
                 // each read.
-                if (_to == (EndpointAddress)null)
+                if (_to == null)
                     _to = EndpointAddressConverter.FromEndpointReferenceType(Inner.To);
 
                 return _to;
@@ -147,7 +146,7 @@ namespace Osci.Messaging.OsciTransport
         {
             get
             {
-                if (_replyTo == (EndpointAddress)null)
+                if (_replyTo == null)
                     _replyTo = EndpointAddressConverter.FromEndpointReferenceType(Inner.ReplyTo);
 
                 return _replyTo;
@@ -222,7 +221,7 @@ namespace Osci.Messaging.OsciTransport
         {
             // The check is repeated here so a null id fails with this parameter name before a
             // Relationship is built.
-            if (relatesTo == (UniqueId)null)
+            if (relatesTo == null)
                 throw new ArgumentNullException("relatesTo");
             AddRelatesTo(new Relationship(relatesTo));
         }
@@ -254,7 +253,7 @@ namespace Osci.Messaging.OsciTransport
         {
             get
             {
-                if (_from == (EndpointAddress)null)
+                if (_from == null)
                     _from = EndpointAddressConverter.FromEndpointReferenceType(Inner.From);
 
                 return _from;

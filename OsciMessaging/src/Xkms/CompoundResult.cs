@@ -7,7 +7,6 @@ namespace Osci.Messaging.Xkms
     using System.Linq;
     using System.Security.Cryptography.X509Certificates;
     using System.Security.Cryptography.Xml;
-    using System.Xml;
     using Osci.Messaging.Core;
     using Osci.Messaging.Serialization;
     using XkmsProxy = Osci.ProxyTypes.Xkms;
@@ -191,7 +190,7 @@ namespace Osci.Messaging.Xkms
                 // null if there is none.
                 if (_signature == null)
                 {
-                    var signatureXmlElement = ArrayHelper.FirstOrDefault(((XkmsProxy.MessageAbstractType)Inner).Signature);
+                    var signatureXmlElement = ArrayHelper.FirstOrDefault(Inner.Signature);
                     if (signatureXmlElement != null)
                     {
                         var signature = new Signature();
@@ -206,8 +205,8 @@ namespace Osci.Messaging.Xkms
             private set
             {
                 _signature = value;
-                ((XkmsProxy.MessageAbstractType)Inner).Signature = 
-                    value == null ? (XmlElement[])null : new[] { value.GetXml() };
+                Inner.Signature = 
+                    value == null ? null : new[] { value.GetXml() };
             }
         }
 
