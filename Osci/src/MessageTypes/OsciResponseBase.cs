@@ -71,11 +71,10 @@ namespace Osci.MessageTypes
       if (IsSoapMessageNullOrEmpty())
         return null;
 
-      var soapBody = SoapMessage.CreateMessage();
-      var bodyReader = soapBody.GetReaderAtBodyContents();
+      var message = SoapMessage.CreateMessage();
       // The message, a copy of the buffer, stays open: closing it would end the reader, which
       // the caller must dispose.
-      return bodyReader;
+      return message.GetReaderAtBodyContents();
     }
   }
 }

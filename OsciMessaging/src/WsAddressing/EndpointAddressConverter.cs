@@ -35,8 +35,7 @@ namespace Osci.Messaging.WsAddressing
                 stream.Position = 0;
 
                 var formatter2 = new XmlSerializer(typeof(WsAddressingProxy.EndpointReferenceType));
-                object referenceType = formatter2.Deserialize(stream);
-                return (WsAddressingProxy.EndpointReferenceType)referenceType;
+                return (WsAddressingProxy.EndpointReferenceType)formatter2.Deserialize(stream);
             }
         }
 
