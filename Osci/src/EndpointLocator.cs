@@ -71,11 +71,11 @@ namespace Osci
                         // and cannot be selected by scenario.
                         TypeOfBusinessScenario tob = null;
                         // parsing TypeOfBusinessScenario
-                        var intermediary = 
+                        var scenarioHeader = 
                             serviceEndpoint.Address.Headers.FindHeader("TypeOfBusinessScenario", "http://www.osci.eu/ws/2008/05/transport");
-                        if (intermediary != null)
+                        if (scenarioHeader != null)
                         {
-                            tob = TypeOfBusinessScenario.FromString(intermediary.GetValue<string>());
+                            tob = TypeOfBusinessScenario.FromString(scenarioHeader.GetValue<string>());
                             // Contains relies on TypeOfBusinessScenario equality, so duplicates
                             // across endpoints are listed only once.
                             if(!_typeOfBusinessScenarios.Contains(tob))

@@ -21,8 +21,8 @@ namespace Osci
 			var sb = new StringBuilder();
 			using (XmlWriter xmlWriter = XmlWriter.Create(sb))
 			{
-				var metadataWriter = new MetadataSet(metadata);
-				metadataWriter.WriteTo(xmlWriter);
+				var metadataSet = new MetadataSet(metadata);
+				metadataSet.WriteTo(xmlWriter);
 				xmlWriter.Flush();
 				// The text is read after Flush; without the flush, buffered output could be
 				// missing from the string.

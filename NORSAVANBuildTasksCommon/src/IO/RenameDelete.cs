@@ -29,14 +29,14 @@ namespace NORSAVAN.BuildTasks.Common.IO
 
             // Only the first character of the separator is used, so entries are split on ';';
             // empty entries are dropped.
-            var allFileNamesFiles =
+            var files =
                 this.FileNames.Split(new[] { _seperator[0] }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(fileName => new FileInfo(fileName));
 
             var deletedFiles = new List<string>();
             // A file is reported as deleted only when both the rename and the delete succeed;
             // failures are logged and the loop carries on with the next name.
-            foreach (var file in allFileNamesFiles)
+            foreach (var file in files)
             {
                 FileInfo renamedFile;
                 if (this.TryRenameFile(file, out renamedFile))

@@ -76,12 +76,12 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
             File.Delete(currentfilename);
 
             var file = new System.IO.FileInfo(this.SqlFileName);
-            using (StreamReader outFile = file.OpenText())
+            using (StreamReader inFile = file.OpenText())
             {
-                outFile.BaseStream.Seek(0, SeekOrigin.Begin); // ReSet the Filepointer
-                while (outFile.Peek() > -1)
+                inFile.BaseStream.Seek(0, SeekOrigin.Begin); // ReSet the Filepointer
+                while (inFile.Peek() > -1)
                 {
-                    line = outFile.ReadLine();
+                    line = inFile.ReadLine();
                     var strArray = line.Split(',');
                     // Expects a quoted qualified name such as 'Type, Assembly, Version=..,
                     // Culture=.., PublicKeyToken=..'; array[1] is the assembly name and array[4]
@@ -125,7 +125,7 @@ namespace NORSAVAN.BuildTasks.Common.SQLServer
                     }
                 }
 
-                outFile.Close();
+                inFile.Close();
             }
 
             if (file.Exists)

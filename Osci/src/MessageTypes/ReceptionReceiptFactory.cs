@@ -42,15 +42,15 @@ namespace Osci.MessageTypes
 		private static Signature CreateSignature(KeyInfoX509Data certificateData, AsymmetricAlgorithm signingKey,
 										XmlReader body, ReceiptInfo receiptInfo)
 		{
-			using (Stream bodyReader = XmlStream.CreateFrom(body))
+			using (Stream bodyStream = XmlStream.CreateFrom(body))
 			{
-				using (Stream receiptReader = XmlStream.CreateFrom(MessagingTypeConverter.ConvertToProxyType(receiptInfo), true))
+				using (Stream receiptStream = XmlStream.CreateFrom(MessagingTypeConverter.ConvertToProxyType(receiptInfo), true))
 				{
 					var signatureBuilder = new XmlSignatureBuilder();
 					// The receipt signs two parts: the received body, under the reference name
 					// "body", and the receipt info, under its own Id.
-					signatureBuilder.Add("body", bodyReader);
-					signatureBuilder.Add(receiptInfo.Id, receiptReader);
+					signatureBuilder.Add("body", bodyStream);
+					signatureBuilder.Add(receiptInfo.Id, receiptStream);
 					return signatureBuilder.CreateSignature(certificateData, signingKey);
 				}
 			}

@@ -64,11 +64,11 @@ namespace Osci.Messaging.OsciTransport
                 {
                     // The signature is kept in Inner as raw XML and parsed into a Signature object
                     // only on the first read.
-                    System.Xml.XmlElement x = Inner.Signature;
-                    if (x != null)
+                    System.Xml.XmlElement signatureElement = Inner.Signature;
+                    if (signatureElement != null)
                     {
                         var signature = new Signature();
-                        signature.LoadXml(x);
+                        signature.LoadXml(signatureElement);
                         _signature = signature;
                     }
                 }
