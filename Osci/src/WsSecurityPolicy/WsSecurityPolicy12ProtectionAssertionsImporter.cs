@@ -31,10 +31,8 @@ namespace Osci.WsSecurityPolicy
             //  load the WS-SecurityPolicy 1.2 assertions
             foreach (XmlElement assertion in context.GetBindingAssertions())
             {
-                // The requirements are passed as a delegate, so an entry is only created when an
-                // assertion actually names a Body or Header part... Note: ProcessParts still calls
-                // the delegate unconditionally, so every SignedParts or EncryptedParts assertion
-                // creates its entry.
+                // The requirements are passed as a delegate; ProcessParts calls it for every
+                // SignedParts or EncryptedParts assertion, so each such assertion creates its entry.
                 ProcessAssertion(
                     importer, assertion,
                     () => _protectionRequirements.GetGlobalProtectionRequirements());

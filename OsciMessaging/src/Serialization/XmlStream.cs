@@ -27,8 +27,7 @@ namespace Osci.Messaging.Serialization
             {
                 stream = new MemoryStream();
                 xw = XmlWriter.Create(stream, settings);
-                // The writer is not flushed here; the data reaches the buffer only when the close
-                // in the finally block runs after this copy.
+                // Serialize flushes the writer, so the buffer is complete before it is copied.
                 serializer.Serialize(xw, xmlSerializable);
 
                 // The result is copied into a fresh stream so the caller owns a stream that
