@@ -20,7 +20,7 @@ namespace NORSAVAN.BuildTasks.Common.SourceControl.Workspaces
 			var arguments = string.Format("workspace /delete {0} /s:{1} /noprompt", Create.QuoteArgument(WorkspaceName), Create.QuoteArgument(Server));
 			var message = string.Format(Resources.WorkspaceSuccessfullyDeletedMessage, WorkspaceName);
 			var process = new InternalProcess(Settings.Default.TeamServer, arguments);
-			// Gives the process 10000, presumably milliseconds, to finish.
+			// Gives tf.exe 10 seconds; a slower run is reported as a timeout.
 			return process.Run(10000, Log, message);
 		}
 	}
