@@ -23,7 +23,7 @@ namespace Osci.Configuration
             _password = password;
         }
 
-        #region IClientCredentialsConfigurator メンバ
+        #region IClientCredentialsConfigurator Members
 
         /// <summary>
         /// Applies the configuration to the specified credentials.

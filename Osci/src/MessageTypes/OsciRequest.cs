@@ -360,7 +360,7 @@ namespace Osci.MessageTypes
 			get { return "http://www.osci.eu/ws/2008/05/transport/urn/messageTypes/OSCIRequest"; }
 		}
 
-		#region common end chosen implementation
+		#region common and chosen implementation
 
 		/// <summary>
 		/// This field is set only inside a Send call and is null at all other times; the attribute
