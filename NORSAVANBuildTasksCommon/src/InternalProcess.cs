@@ -41,7 +41,7 @@ namespace NORSAVAN.BuildTasks.Common
                 loggingHelper.LogMessage(successMessage);
                 return true;
             }
-            loggingHelper.LogError(string.Format(Resources.ProcessTimeOutMessage));
+            loggingHelper.LogError(string.Format(Resources.ProcessTimeOutMessage, p?.Id));
             return false;
         }
     }

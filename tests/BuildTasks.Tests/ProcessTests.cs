@@ -68,6 +68,15 @@ namespace BuildTasks.Tests
 		}
 
 		[Fact]
+		public void Workspaces_ReportTheIdOfATfThatOutlastsItsTimeout()
+		{
+			FakeProgram("tf.exe");
+			Write(Path.Combine("bin", "tf.exe"), "#!/bin/sh\necho $$ > '" + Path.Combine(Dir, "pid") + "'\nsleep 11\n");
+			Assert.False(Task(new NORSAVAN.BuildTasks.Common.SourceControl.Workspaces.Delete { Server = "http://localhost:8080/tfs", WorkspaceName = "W" }).Execute());
+			Assert.Equal("The process with the process-id " + File.ReadAllText(Path.Combine(Dir, "pid")).Trim() + " ran into a timeout", Assert.Single(Engine.Errors));
+		}
+
+		[Fact]
 		public void CompileWithVisualStudio_BuildsEachSolutionAndStopsAtAFailure()
 		{
 			var log = FakeProgram("devenv");
