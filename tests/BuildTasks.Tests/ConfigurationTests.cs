@@ -69,6 +69,7 @@ namespace BuildTasks.Tests
 			var file = Write("machine.config", Config);
 			Assert.True(Task(new AddConnectionString { MainConfigFile = file, Name = "New", ConnectionString = "a" }).Execute());
 			Assert.True(Task(new AddConnectionString { MainConfigFile = file, Name = "Old", ConnectionString = "b" }).Execute());
+			Assert.Contains("Machine Config " + file + " updated", Engine.Messages);
 			var document = Load(file);
 			Assert.Equal("a", ((XmlElement)document.SelectSingleNode("//add[@name='New']")).GetAttribute("connectionString"));
 			Assert.Equal("b", ((XmlElement)document.SelectSingleNode("//add[@name='Old']")).GetAttribute("connectionString"));

@@ -70,7 +70,7 @@ namespace NORSAVAN.BuildTasks.Common.BizTalk
                                 base.Log.LogError(Resources.MsiFailedMessage, _installer, process.StartInfo.Arguments);
                                 return false;
                             }
-                            base.Log.LogMessage(Resources.DeinstallationSuccessfullyMessage);
+                            base.Log.LogMessage(Resources.DeinstallationSuccessfullyMessage, appId, subFolder.FullName);
                         }
                         finally
                         {

@@ -50,7 +50,7 @@ namespace NORSAVAN.BuildTasks.Common.Configuration.Machine
                 // configuration is left untouched.
                 if (shouldSave)
                 {
-                    base.Log.LogMessage(Resources.MachineConfigUpdatedMessage);
+                    base.Log.LogMessage(Resources.MachineConfigUpdatedMessage, file.FullName);
                     document.Save(file.FullName);
                 }
                 return true;
