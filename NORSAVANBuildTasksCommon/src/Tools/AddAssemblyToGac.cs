@@ -24,7 +24,7 @@ namespace NORSAVAN.BuildTasks.Common.Tools
 				try
 				{
 					publisher.GacInstall(path);
-					Log.LogMessage(string.Format(Resources.AssemblyInstalledMessage, Path.GetFileName(path)));
+					Log.LogMessage(string.Format(Resources.AssemblyInstalledMessage, Path.GetFileName(path), path));
 				}
 				catch (Exception e)
 				{

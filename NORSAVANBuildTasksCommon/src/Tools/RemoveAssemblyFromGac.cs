@@ -48,7 +48,7 @@ namespace NORSAVAN.BuildTasks.Common.Tools
                 try
                 {
                     publish.GacRemove(assemblyFile);
-                    base.Log.LogMessage(string.Format(Resources.AssemblyUninstalledMessage, assemblyFile));
+                    base.Log.LogMessage(string.Format(Resources.AssemblyUninstalledMessage, System.IO.Path.GetFileName(assemblyFile), assemblyFile));
                 }
                 catch (Exception ex)
                 {
